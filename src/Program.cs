@@ -7,6 +7,7 @@ using Storefront.Render.Core.Interfaces;
 using Storefront.Render.Core.Interfaces.Services;
 using Storefront.Render.Core.Services;
 using Storefront.Render.Infrastructure.TemplateEngine;
+using Storefront.Shared;
 using Storefront.Site.Core.Entities.Settings;
 using Storefront.Site.Core.Interfaces.Clients;
 using Storefront.Site.Core.Interfaces.Entities;
@@ -144,7 +145,7 @@ class Program
         
         builder.Services.AddHttpClient("StorefrontAPI", c =>
         {
-            c.BaseAddress = new Uri("https://storefront-api.vendor.example/graphql");
+            c.BaseAddress = new Uri(VendorUrl.Of("https://storefront-api.vendor.example/graphql"));
             c.DefaultRequestHeaders.Add("TCS-Access-Token", token);
             c.DefaultRequestHeaders.Add("storefront-local", "true");
         });
@@ -255,7 +256,7 @@ class Program
     {
         using (var httpClient = new HttpClient())
         {
-            var response = await httpClient.GetAsync("https://static.vendor.example/storefront-local/latest/version.txt");
+            var response = await httpClient.GetAsync(VendorUrl.Of("https://static.vendor.example/storefront-local/latest/version.txt"));
             if (response.IsSuccessStatusCode)
             {
                 var latestVersion = await response.Content.ReadAsStringAsync();

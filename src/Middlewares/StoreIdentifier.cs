@@ -59,7 +59,7 @@ public class StoreIdentifierMiddleware
             store.PartnerAccessToken = partnerAccessToken;
         }
 
-        timing?.Dispose();
+        ((IDisposable?)timing)?.Dispose();
 
         await _next(context);
     }

@@ -1,4 +1,5 @@
 using System.Text.Json;
+using Storefront.Shared;
 using Storefront.Shared.Models;
 using Storefront.Site.Core.Interfaces.Entities;
 using Storefront.Site.Core.Interfaces.Repositories;
@@ -33,7 +34,7 @@ public class LocalFilesRepository : LocalBaseRepository, IFilesRepository
 
     public async Task<Result<string?>> GetWakeFile(string path, string? theme)
     {
-        using var response = await HttpClient.GetAsync($"https://components.vendor.example/components?filtro={theme}&busca={path}");
+        using var response = await HttpClient.GetAsync(VendorUrl.Of($"https://components.vendor.example/components?filtro={theme}&busca={path}"));
 
         if (!response.IsSuccessStatusCode)
         {
@@ -89,7 +90,7 @@ public class LocalFilesRepository : LocalBaseRepository, IFilesRepository
             version = "latest";
         }
         
-        using var request = new HttpRequestMessage(HttpMethod.Get, $"https://components.vendor.example/components?filtro={version}&busca={path}");
+        using var request = new HttpRequestMessage(HttpMethod.Get, VendorUrl.Of($"https://components.vendor.example/components?filtro={version}&busca={path}"));
         using var response = HttpClient.Send(request);
 
         if (!response.IsSuccessStatusCode)

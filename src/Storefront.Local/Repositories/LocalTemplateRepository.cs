@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Http;
 using Storefront.Render.Core.Extensions;
 using Storefront.Render.Core.Interfaces;
+using Storefront.Shared;
 using Storefront.Shared.Models;
 using Storefront.Site.Core.Interfaces.Entities;
 using System.Text.Json;
@@ -154,7 +155,7 @@ namespace Storefront.Site.Local.Repositories
 
             using var requestMessage = new HttpRequestMessage(
                 HttpMethod.Get,
-                $"https://components-cdn.example/wake-components?filtro={wakeComponentsVersion}&busca={path}"
+                VendorUrl.Of($"https://components-cdn.example/wake-components?filtro={wakeComponentsVersion}&busca={path}")
             );
 
             using var response = HttpClient.Send(requestMessage);

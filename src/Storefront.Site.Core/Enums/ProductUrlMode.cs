@@ -1,0 +1,7 @@
+namespace Storefront.Site.Core.Enums;
+
+public enum ProductUrlMode
+{
+    Produto = 1,
+    Root = 2
+}

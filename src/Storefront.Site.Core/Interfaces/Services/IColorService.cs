@@ -1,0 +1,6 @@
+namespace Storefront.Site.Core.Interfaces.Services;
+
+public interface IColorService
+{
+    Task<byte[]> GetImage(IQueryCollection query);
+}
