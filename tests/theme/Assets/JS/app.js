@@ -1,0 +1,1 @@
+function soma(primeiro, segundo) { return primeiro + segundo; }
