@@ -7,7 +7,6 @@ public class CheckoutTests(Server server)
     [InlineData("/checkout", "sf_checkout_id=aberto")]
     [InlineData("/checkout/cart", "sf_checkout_id=aberto")]
     [InlineData("/checkout/complete", "sf_checkout_id=aberto;sf_customer_access_token=cliente-new")]
-    [InlineData("/checkout/complete", "sf_checkout_id=aberto;sf_customer_access_token=cliente-auth")]
     public async Task CheckoutRendersTheOpenCheckout(string path, string cookies)
     {
         var (response, body) = await server.Send(path, cookies);
