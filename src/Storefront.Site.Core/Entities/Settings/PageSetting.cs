@@ -6,7 +6,6 @@ public class PageSetting
 {
     [JsonPropertyName("type")] public string? Type { get; set; }
     [JsonPropertyName("subtype")] public string? Subtype { get; set; }
-    [JsonPropertyName("name")] public string? Name { get; set; }
     [JsonPropertyName("url")] public string? Url { get; set; }
     [JsonPropertyName("path")] public string Path { get; set; } = "";
     [JsonPropertyName("query")] public string? Query { get; set; }
