@@ -53,12 +53,16 @@ public class TemplateService(ITemplateRepository templateRepository, ITemplateRe
 
     public TemplateContext CreateContext(ScriptObject globals)
     {
-        var components = new ScriptObject();
-        var config = cache.GetOrCreate("components.json", () => templateRepository.GetTemplateConfig<List<JsonElement>>(_store, _theme, "components.json", _useFileServer));
-        foreach (var component in config.Content ?? [])
+        var components = cache.GetOrCreate("components.json", () =>
         {
-            components[component.GetProperty("name").GetString()!] = new ComponentFunction(this, component);
-        }
+            var functions = new ScriptObject();
+            foreach (var component in templateRepository.GetTemplateConfig<List<JsonElement>>(_store, _theme, "components.json", _useFileServer).Content ?? [])
+            {
+                functions[component.GetProperty("name").GetString()!] = new ComponentFunction(this, component);
+            }
+
+            return functions;
+        });
 
         var context = new TemplateContext { TemplateLoader = this };
         context.PushGlobal(components);
