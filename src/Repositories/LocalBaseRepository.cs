@@ -20,7 +20,8 @@ public class LocalBaseRepository
     
     protected Result<string> ResolveFilePath(string path)
     {
-        var result = Directory.GetFiles(ConvertToOSPath(_store.LocalPath), ConvertToOSPath(path), Options).FirstOrDefault();
+        var directory = Path.GetDirectoryName(Path.Combine(ConvertToOSPath(_store.LocalPath), ConvertToOSPath(path)));
+        var result = Directory.Exists(directory) ? Directory.GetFiles(ConvertToOSPath(_store.LocalPath), ConvertToOSPath(path), Options).FirstOrDefault() : null;
         return string.IsNullOrEmpty(result) ? Result.Error<string>($"[File] - {path} file not found") : result;
     }
     

@@ -15,6 +15,7 @@ public class PageTests(Server server)
     [InlineData("/nada-aqui", 404, "<h1>Not found</h1>")]
     [InlineData("/sumiu", 404, "<h1>Not found</h1>")]
     [InlineData("/nada.txt", 404, "<h1>Not found</h1>")]
+    [InlineData("/a/b.js", 404, "<h1>Not found</h1>")]
     [InlineData("/robots.txt", 200, "User-agent: *")]
     public async Task PagesRender(string path, int status, string content)
     {
@@ -57,6 +58,7 @@ public class PageTests(Server server)
         Assert.Equal("sf_partner_access_token=token-parceiro-x", cookie);
         Assert.Contains("<p>Parceiro: Parceiro X</p>", (await server.Send("/", cookie)).Body);
         Assert.Equal("/", (await server.Send("/parceiro-x")).Response.Headers.Location!.OriginalString);
+        Assert.Equal("/", (await server.Send("/parceiro-x?redirect=//example.com")).Response.Headers.Location!.OriginalString);
     }
 
     [Fact]

@@ -59,6 +59,8 @@ namespace Storefront.Site.Local.Models
                 };
 
                 var json = JsonSerializer.Serialize(toSave);
+                if (File.Exists(configPath))
+                    File.SetAttributes(configPath, File.GetAttributes(configPath) & ~FileAttributes.Hidden);
                 File.WriteAllText(configPath, json);
                 File.SetAttributes(configPath, File.GetAttributes(configPath) | FileAttributes.Hidden);
 

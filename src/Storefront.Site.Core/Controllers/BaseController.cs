@@ -59,7 +59,7 @@ public class BaseController : Controller
             Response.Cookies.Append("sf_partner_access_token", token.Content, new CookieOptions { Path = "/" });
         }
 
-        return Redirect(string.IsNullOrEmpty(redirect) ? "/" : redirect);
+        return Redirect(Url.IsLocalUrl(redirect) ? redirect : "/");
     }
 
     protected Task<Result<string>> BuildHotsitePage(string url, NavigationInput input, string? subtype) => _pageService.BuildHotsitePage(url, input, subtype);
