@@ -149,7 +149,7 @@ class Program
             c.DefaultRequestHeaders.Add("TCS-Access-Token", token);
             c.DefaultRequestHeaders.Add("storefront-local", "true");
         });
-        builder.Services.AddScoped<IStore>(builder => new Store()
+        builder.Services.AddScoped<IStore>(provider => new Store()
         {
             StoreName = "Local",
             Theme = "local",

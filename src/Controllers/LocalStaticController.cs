@@ -51,10 +51,10 @@ public class LocalStaticController(IPageService pageService, LocalFilesRepositor
             return BadRequest("No file paths provided.");
         }
 
-        var pathArrays = paths.Split(',').Select(x => x.EndsWith("." + type, StringComparison.InvariantCultureIgnoreCase) ? x : x + "." + type);
+        var filePaths = paths.Split(',').Select(x => x.EndsWith("." + type, StringComparison.InvariantCultureIgnoreCase) ? x : x + "." + type);
 
         var folder = type.ToUpperInvariant();
-        var tasks = pathArrays
+        var tasks = filePaths
             .Where(x => IsWithinFolder(folder, x))
             .Select(x => _localFilesRepository.GetAsset(Path.Combine(folder, x)));
 

@@ -12,10 +12,10 @@ public class LocalRenderRepository : IRenderRepository
     private readonly IStore _store;
     private readonly ITemplateService _templateService;
 
-    public LocalRenderRepository(IStore store, ITemplateService templaceService)
+    public LocalRenderRepository(IStore store, ITemplateService templateService)
     {
         _store = store;
-        _templateService = templaceService;
+        _templateService = templateService;
     }
 
     public Task<Result<string>> RenderPage<T>(PageSetting pageSetting, T? data = null) where T : class

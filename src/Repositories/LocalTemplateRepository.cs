@@ -66,9 +66,9 @@ namespace Storefront.Site.Local.Repositories
         {
             var storePath = Path.Combine(area, path);
             var isWake = store.Equals("wake-components", StringComparison.InvariantCultureIgnoreCase);
-            var isBravono = Path.GetFileName(path).StartsWith("wake_");
+            var isWakeFile = Path.GetFileName(path).StartsWith("wake_");
 
-            if (isWake || isBravono)
+            if (isWake || isWakeFile)
             {
                 return GetWakeTextFile(storePath);
             }
@@ -88,12 +88,12 @@ namespace Storefront.Site.Local.Repositories
         private Result<T> GetObject<T>(string store, string area, string theme, string path, bool useFileServer)
         {
             var isWake = store.Equals("wake-components", StringComparison.InvariantCultureIgnoreCase);
-            var isBravono = Path.GetFileName(path).StartsWith("wake_");
+            var isWakeFile = Path.GetFileName(path).StartsWith("wake_");
 
             var storePath = Path.Combine(area, path);
 
             string text;
-            if (isWake || isBravono)
+            if (isWake || isWakeFile)
             {
                 var result = GetWakeTextFile(storePath);
                 if (result.IsFailed)
