@@ -25,8 +25,7 @@ namespace Storefront.Site.Local.Controllers
         {
             any ??= string.Empty;
 
-            var routeInput = Request.QueryString;
-            var queryString = routeInput.ToString();
+            var queryString = Request.QueryString.ToString();
             var route = await _routeService.VerifyRouteAsync(any);
 
 

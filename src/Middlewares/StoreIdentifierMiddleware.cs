@@ -25,9 +25,7 @@ public class StoreIdentifierMiddleware
         {
             var query = $@"query {{ shop {{ modifiedName checkoutUrl }} }}";
             var result = await queryRepository.GetResult(query);
-            var contentString = result.Content.ToString();
-
-            JsonNode parsed = JsonNode.Parse(contentString);
+            JsonNode parsed = JsonNode.Parse(result.Content.ToString());
 
             _storeName = parsed["shop"]["modifiedName"].ToString();
             _checkoutUrl = parsed["shop"]["checkoutUrl"].ToString();

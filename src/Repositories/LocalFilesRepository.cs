@@ -16,20 +16,17 @@ public class LocalFilesRepository : LocalBaseRepository, IFilesRepository
 
     public async Task<Result<string>> GetAsset(string path)
     {
-        var response = await GetTextFile(Path.Combine("Assets", path));
-        return response;
+        return await GetTextFile(Path.Combine("Assets", path));
     }
 
     public async Task<Result<string>> GetQuery(string path)
     {
-        var response = await GetTextFile(Path.Combine("Queries", path));
-        return response;
+        return await GetTextFile(Path.Combine("Queries", path));
     }
 
     public async Task<Result<(byte[] Bytes, string ContentType)>> GetRoot(string path)
     {
-        var response = await GetFile(Path.Combine("Root", path));
-        return response;
+        return await GetFile(Path.Combine("Root", path));
     }
 
     public async Task<Result<string?>> GetWakeFile(string path, string? theme)
@@ -110,8 +107,7 @@ public class LocalFilesRepository : LocalBaseRepository, IFilesRepository
 
         if (fileName.StartsWith("wake_"))
         {
-            var fileResult = await GetWakeTextFile(path, null);
-            return fileResult;
+            return await GetWakeTextFile(path, null);
         }
         
         var resolvedPath = ResolveFilePath(path);

@@ -31,7 +31,7 @@ public class LocalRenderRepository : IRenderRepository
             _store.Theme, true);
         if (!result.IsSuccess)
         {
-            result = Result.Error<string>(result.ErrorMessage);;
+            result = Result.Error<string>(result.ErrorMessage);
         }
 
         return result;
@@ -43,7 +43,7 @@ public class LocalRenderRepository : IRenderRepository
         var result = await _templateService.RenderSnippetTemplate(_store.StoreName, path, content, _store.Theme, true);
         if (!result.IsSuccess)
         {
-            result = Result.Error<string>(result.ErrorMessage);;
+            result = Result.Error<string>(result.ErrorMessage);
         }
 
         return result;
